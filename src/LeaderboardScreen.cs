@@ -108,22 +108,35 @@ public class LeaderboardScreen : UIScreen {
 
     public void bestScoreLoaded(string scores)
     {
+        scoresLoaded(scores, ScoreManager.overallScoreKey, scrollRecOverall);
+    }
+
+    public void bestScoreFriendsLoaded(string scores)
+    {
+        scoresLoaded(scores, ScoreManager.friendsScoreKey, scrollRecFriends);
+    }
+
+    // shows the loaded scores and caches them under scoreKey; with none, the cached ones, else empty rows
+    private void scoresLoaded(string scores, string scoreKey, GameObject scrollRec)
+    {
          if (scores != null && scores != string.Empty)
              {
-                getBestScores( scores, scrollRecOverall );
-                PlayerPrefs.SetString(ScoreManager.overallScoreKey, scores);
+                getBestScores( scores, scrollRec );
+                PlayerPrefs.SetString(scoreKey, scores);
                 PlayerPrefs.Save();
-            } else if (PlayerPrefs.HasKey(ScoreManager.overallScoreKey)) {
-                scores = PlayerPrefs.GetString(ScoreManager.overallScoreKey);
-                getBestScores( scores, scrollRecOverall );
+            } else if (PlayerPrefs.HasKey(scoreKey)) {
+                scores = PlayerPrefs.GetString(scoreKey);
+                getBestScores( scores, scrollRec );
             }else{
-                setEmptyToScroll( scrollRecOverall.transform.GetComponentsInChildren<Text>() );
+                setEmptyToScroll( scrollRec.transform.GetComponentsInChildren<Text>() );
             }           
     }
 
     public void getBestScoresFriends()
     {
-
+        scrollRecOverall.SetActive(false);
+        scrollRecFriends.SetActive(true);
+        SocialController.Instance.GetBestScoresFriends();
     }
 
     private void setEmptyToScroll(Text[] _bestScoresComponents)

@@ -166,6 +166,7 @@ public class LevelManager : MonoBehaviour
     private void setGameoverData()
     {
         HUDCanvas.GetComponent<Canvas>().enabled = false;
+        gameoverCanvas.GetComponent<Canvas>().enabled = true;
 
         SetHighscore();
     }
