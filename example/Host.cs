@@ -179,7 +179,7 @@ public static class Host
             seen += "  buttons: " + string.Join(", ", canvas.GetComponentsInChildren<Button>().Select(b => b.name)) + "\n";
         }
         AudioSource music = GameObject.Find("Main Camera").GetComponent<AudioSource>();
-        seen += "music: " + music.clip.name + " at " + music.volume.ToString("0.00") + "\n";
+        if (music.isPlaying) seen += "music: " + music.clip.name + " at " + music.volume.ToString("0.00") + "\n";
         seen += "sounds: " + string.Join(", ", AudioSource.heard) + "\n";
         AudioSource.heard.Clear();
         BadRabbit rabbit = GameObject.Find("Rabbit").GetComponent<BadRabbit>();
