@@ -273,7 +273,11 @@ public static class PlayerPrefs
     public static void SetInt(string key, int value) { prefs()[key] = value.ToString(); }
     public static void SetFloat(string key, float value) { prefs()[key] = value.ToString(CultureInfo.InvariantCulture); }
     public static void SetString(string key, string value) { prefs()[key] = value; }
-    public static void Save() { File.WriteAllLines(file, prefs().Select(p => p.Key + "\t" + p.Value)); }
+    public static void Save()
+    {
+        Dictionary<string, string> saved = prefs();
+        File.WriteAllLines(file, saved.Select(p => p.Key + "\t" + p.Value));
+    }
 }
 
 // The engine's player loop, driven by the host: it builds a scene, then runs frames.

@@ -92,7 +92,7 @@ public class GameTests
         rabbit.speed = 0;
         Assert.Matches("sounds: jump[12] at 0.50", run("tap", "tap"));
         Bear bear = bears.Single(b => b.IsRunning);
-        Assert.Same(bear, bears.Where(b => b.Angle < 360).OrderBy(b => b.Angle).Last());
+        Assert.Same(bear, next);
         run("wait 0.5");
         Assert.Equal(3.92f, bear.transform.position.magnitude, 2);
         run("wait 0.6", "tap");
