@@ -155,7 +155,7 @@ public class LeaderboardScreen : UIScreen {
  		string[] splittedScores = scores.Split(new char[]{ '/' }, System.StringSplitOptions.RemoveEmptyEntries);
         bool isOk = true;
 		int indexInSplitted = 0;
-		string[] currentSplitted = splittedScores[indexInSplitted].Split(new char[]{ '-' });		
+		string[] currentSplitted = System.Text.RegularExpressions.Regex.Split(splittedScores[indexInSplitted], "-(?=[^-]*$)");		
 		foreach (Text c in bestScoresComponents)
 		{
             if (isOk == false) {
@@ -186,7 +186,7 @@ public class LeaderboardScreen : UIScreen {
                             indexInSplitted++;
                             if (indexInSplitted < splittedScores.Length)
                             {
-                                currentSplitted = splittedScores[indexInSplitted].Split(new char[] { '-' });
+                                currentSplitted = System.Text.RegularExpressions.Regex.Split(splittedScores[indexInSplitted], "-(?=[^-]*$)");
                             }
                             else
                             {

@@ -54,11 +54,6 @@ public class LevelManager : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-
-        googleAnalytics.LogScreen(new AppViewHitBuilder()
-            .SetScreenName("Main Menu"));
-
-
         Screen.sleepTimeout = SleepTimeout.NeverSleep;
         //
         scoreManager = GameObject.Find("HUDCanvas").transform.Find("ScoreText").GetComponent<ScoreManager>();
