@@ -17,7 +17,7 @@ public class LevelManager : MonoBehaviour
     private int gameIndex;
     private static float deltaAngle = 360f / 30;
     private int INIT_GAME_INDEX = 5;
-    private int generateChanceCorrecrion = 5;
+    private int generateChanceCorrection = 5;
     //events    
     private BadRabbit badRabbit;
     private int bearsKills;
@@ -103,7 +103,7 @@ public class LevelManager : MonoBehaviour
             }
             else
             {
-                chance += generateChanceCorrecrion;
+                chance += generateChanceCorrection;
             }
 
             curAngle -= deltaAngle;
