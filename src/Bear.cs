@@ -119,8 +119,8 @@ public class Bear : MonoBehaviour {
         startPoint = _transform.position;
         // (90 - (360 - angle)) equals angle - 270 degrees. For angle 90 it is -180, giving finalX
         // = -(0.32 + 2 + 1.6) = -3.92 and finalY = 0.
-        finalX = (w/2 + circleR + h*2.5f) * Mathf.Cos((90 - (360 - angle)) * Mathf.PI/180);
-        finalY = (h/2 + circleR + h*2.5f) * Mathf.Sin((90 - (360 - angle)) * Mathf.PI/180);
+        finalX = (w/2 + circleR + h*2.5f) * Mathf.Cos((90 - (360 - angle)) * Mathf.Deg2Rad);
+        finalY = (h/2 + circleR + h*2.5f) * Mathf.Sin((90 - (360 - angle)) * Mathf.Deg2Rad);
         finishPoint = new Vector3(finalX, finalY); 
         isGetPoints = false;
     }
@@ -172,8 +172,8 @@ public class Bear : MonoBehaviour {
         settings.playSound( audioSource, dieSounds[r2]);      
 
         // Radius 0.32 + 1.6 = 1.92, just inside circleR.
-        float bearFinalX = (w/2 + circleR * 0.8f) * Mathf.Cos((90 - (360 - angle)) * Mathf.PI/180);
-        float bearFinalY = (h/2 + circleR * 0.8f) * Mathf.Sin((90 - (360 - angle)) * Mathf.PI/180);
+        float bearFinalX = (w/2 + circleR * 0.8f) * Mathf.Cos((90 - (360 - angle)) * Mathf.Deg2Rad);
+        float bearFinalY = (h/2 + circleR * 0.8f) * Mathf.Sin((90 - (360 - angle)) * Mathf.Deg2Rad);
         transform.position = new Vector3(bearFinalX, bearFinalY);
     }
 }
