@@ -23,7 +23,7 @@ public class LevelManager : MonoBehaviour
     private int bearsKills;
     //main menu linkage
     private GameObject mainMenuCanvas;
-    private UnityEngine.Animator mainMenuAnimator;
+    private Animator mainMenuAnimator;
     private UnityEngine.UI.Text mainMenuBestScore;
     private ScoreManager scoreManager;
     //HUD linkage
@@ -33,7 +33,7 @@ public class LevelManager : MonoBehaviour
     private UnityEngine.UI.Text gameoverText;
     private UnityEngine.UI.Text gameoverYourScore;
     private UnityEngine.UI.Text gameoverBestScore;
-    private UnityEngine.Animator gameoverAnimator;
+    private Animator gameoverAnimator;
     //game state 
     public GameState state;
     //MAX BEARS ON FACE ON LEVEL
