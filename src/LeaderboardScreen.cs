@@ -42,7 +42,7 @@ public class LeaderboardScreen : UIScreen {
 
     public override void show()
     {
-        // Cheking for screen
+        // Checking for screen
         TouchListener.screen = TouchListener.GameScreen.LEADERBOARD;
 
         canvas.GetComponent<Canvas>().enabled = true;

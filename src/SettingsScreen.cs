@@ -52,7 +52,7 @@ public class SettingsScreen : UIScreen
 
     public override void show()
     {
-        // Cheking for screen
+        // Checking for screen
         TouchListener.screen = TouchListener.GameScreen.SETTINGS;
 
         canvas.GetComponent<Canvas>().enabled = true;

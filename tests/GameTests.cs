@@ -6,7 +6,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// The jobs of ../shared/JOBS.md, played through the example's scene.
+// The game played through the example's scene.
 public class GameTests
 {
     private string dir = Directory.CreateTempSubdirectory().FullName;
